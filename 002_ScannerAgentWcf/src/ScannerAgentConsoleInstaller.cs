@@ -1,0 +1,111 @@
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Configuration.Install;
+using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
+using System.Threading;
+using System.IO;
+using System.Diagnostics;
+using System.ServiceProcess;
+
+namespace ScannerAgentWcf
+{
+    [RunInstaller(true)]
+    public class ScannerAgentConsoleInstaller : Installer
+    {
+
+        private System.ComponentModel.IContainer components = null;
+
+        string certPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\ScannerAgentCert.pfx";
+        string certPassword = "<certificate-password>";
+
+        public ScannerAgentConsoleInstaller()
+        {
+            InitializeComponent();
+        }
+
+        private void ScannerAgentConsoleInstaller_Committed(object sender, InstallEventArgs e)
+        {
+            InstallCertificateOnLocalMachine(StoreName.My, certPath, certPassword);
+            Thread.Sleep(2000);
+            InstallCertificateOnLocalMachine(StoreName.Root, certPath, certPassword);
+
+            RunDosCommand(@"/c netsh http add urlacl https://+:9091/ user=INTERACTIVE");
+            Thread.Sleep(5000);
+            RunDosCommand("/c netsh http add sslcert ipport=0.0.0.0:9091 " + "certhash=d1f920978f470d84c57d016a923bf19b54d8c2c5 " + "appid={00000000-0000-0000-0000-000000000000}");
+            Thread.Sleep(5000);
+            string arg = @"/c " + "\"" + @"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + "firefox_add_cert\\add-certs.cmd" + "\"";
+            RunDosCommand(arg);
+            Thread.Sleep(1000);
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
+            Process.Start(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ScannerAgentWcf.exe");
+        }
+
+        protected override void OnAfterUninstall(IDictionary savedState)
+        {
+            foreach (Process proc in Process.GetProcessesByName("ScannerAgentWcf"))
+            {
+                proc.Kill();
+            }
+            RemoveCertificateOnLocalMachine(StoreName.My, certPath);
+            Thread.Sleep(2000);
+            RemoveCertificateOnLocalMachine(StoreName.Root, certPath);
+            RunDosCommand(@"/c netsh http delete sslcert ipport=0.0.0.0:9091");
+        }
+
+        private void InstallCertificateOnLocalMachine(StoreName storeName, string certificatePath, string certificatePassword)
+        {
+            X509Store x509Store = new X509Store(storeName, StoreLocation.LocalMachine);
+            X509Certificate2 x509 = new X509Certificate2(certificatePath, certificatePassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
+            x509Store.Open(OpenFlags.MaxAllowed);
+            x509Store.Add(x509);
+            x509Store.Close();
+        }
+
+        private void RemoveCertificateOnLocalMachine(StoreName storeName, string certificatePath)
+        {
+            X509Store x509Store = new X509Store(storeName, StoreLocation.LocalMachine);
+            x509Store.Open(OpenFlags.ReadWrite | OpenFlags.IncludeArchived);
+            X509Certificate2Collection certificates = x509Store.Certificates.Find(X509FindType.FindBySubjectName, @"ReceivablesEdge", false);
+            foreach (X509Certificate2 cert in certificates)
+            {
+                x509Store.Remove(cert);
+            }
+            x509Store.Close();
+        }
+
+        private void RunDosCommand(string cmd)
+        {
+            System.Diagnostics.Process proc = new System.Diagnostics.Process(); System.Diagnostics.ProcessStartInfo pi = new System.Diagnostics.ProcessStartInfo();
+            pi.WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden;
+            pi.FileName = "cmd.exe";
+            pi.Arguments = cmd;
+            proc.StartInfo = pi;
+            proc.Start();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        #region Component Designer generated code
+
+        /// <summary> 
+        /// Required method for Designer support - do not modify 
+        /// the contents of this method with the code editor.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.Committed += new System.Configuration.Install.InstallEventHandler(this.ScannerAgentConsoleInstaller_Committed);
+        }
+
+        #endregion
+
+    }
+}
