@@ -1,7 +1,6 @@
 using System;
 using Leadtools;
 using Leadtools.Twain;
-using Leadtools.Forms.Basic;
 
 namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 {

@@ -4,7 +4,6 @@ using System.Web.Security;
 using System.Windows.Forms;
 using Leadtools;
 using Leadtools.Twain;
-using Leadtools.Forms.Basic;
 
 namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 {

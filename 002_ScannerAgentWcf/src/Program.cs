@@ -16,7 +16,7 @@ namespace ScannerAgentWcf
             WebServiceHost host = new WebServiceHost(typeof(ScannerSvc), new Uri[] { url });
 
             #region Setup binding security
-            WebHttpBinding binding = new WebHttpBinding();
+            WebHttpBinding binding = new WebHttpBinding(WebHttpSecurityMode.Transport);
             binding.Security.Mode = WebHttpSecurityMode.Transport;
 
             binding.OpenTimeout = TimeSpan.FromMinutes(5);

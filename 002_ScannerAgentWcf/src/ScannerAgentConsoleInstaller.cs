@@ -33,13 +33,13 @@ namespace ScannerAgentWcf
 
             RunDosCommand(@"/c netsh http add urlacl https://+:9091/ user=INTERACTIVE");
             Thread.Sleep(5000);
-            RunDosCommand("/c netsh http add sslcert ipport=0.0.0.0:9091 " + "certhash=d1f920978f470d84c57d016a923bf19b54d8c2c5 " + "appid={00000000-0000-0000-0000-000000000000}");
+            RunDosCommand("/c netsh http add sslcert ipport=0.0.0.0:9091 " + "certhash=" + new X509Certificate2(certPath, certPassword).Thumbprint + " " + "appid={00000000-0000-0000-0000-000000000000}");
             Thread.Sleep(5000);
             string arg = @"/c " + "\"" + @"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + "firefox_add_cert\\add-certs.cmd" + "\"";
             RunDosCommand(arg);
             Thread.Sleep(1000);
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
-            Process.Start(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\ScannerAgentWcf.exe");
+            Process.Start(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "ScannerAgentWcf.exe"));
         }
 
         protected override void OnAfterUninstall(IDictionary savedState)
@@ -58,7 +58,7 @@ namespace ScannerAgentWcf
         {
             X509Store x509Store = new X509Store(storeName, StoreLocation.LocalMachine);
             X509Certificate2 x509 = new X509Certificate2(certificatePath, certificatePassword, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
-            x509Store.Open(OpenFlags.MaxAllowed);
+            x509Store.Open(OpenFlags.ReadWrite | OpenFlags.MaxAllowed);
             x509Store.Add(x509);
             x509Store.Close();
         }
