@@ -96,20 +96,18 @@ namespace Leadtools.Twain
         public void Acquire()
         {
             long transfers = Convert.ToInt64(_values[TwainCapabilityType.XFERCOUNT]);
-            long done = 0;
-            foreach (FeederCheque cheque in Feeder.Cheques())
+            var pages = Feeder.Cheques().SelectMany(cheque =>
+                (EnableDuplexScanning ? new[] { cheque.FrontPath, cheque.RearPath } : new[] { cheque.FrontPath })
+                .Select(path => new { Cheque = cheque, Path = path }));
+            if (transfers > 0)
+                pages = pages.Take((int)Math.Min(transfers, int.MaxValue));
+            foreach (var page in pages)
             {
-                _currentCheque = cheque;
-                foreach (string path in EnableDuplexScanning ? new[] { cheque.FrontPath, cheque.RearPath } : new[] { cheque.FrontPath })
+                _currentCheque = page.Cheque;
+                using (Bitmap bitmap = Feeder.Load(page.Path))
                 {
-                    if (transfers > 0 && done == transfers)
-                        break;
-                    using (Bitmap bitmap = Feeder.Load(path))
-                    {
-                        var image = new RasterImage(bitmap, Image.GetPixelFormatSize(bitmap.PixelFormat), (int)Resolution.Width, (int)Resolution.Height);
-                        AcquirePage?.Invoke(this, new TwainAcquirePageEventArgs(image));
-                    }
-                    done++;
+                    var image = new RasterImage(bitmap, Image.GetPixelFormatSize(bitmap.PixelFormat), (int)Resolution.Width, (int)Resolution.Height);
+                    AcquirePage?.Invoke(this, new TwainAcquirePageEventArgs(image));
                 }
             }
             _currentCheque = null;
