@@ -20,6 +20,7 @@ namespace ScannerAgent.Tests
         private const string AgentUrl = "https://localhost:9091/";
         private static readonly string AgentFolder = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string AgentPath = Path.Combine(AgentFolder, "ScannerAgentWcf.exe");
+        private static readonly string AgentThumbprint = new X509Certificate2(Path.Combine(AgentFolder, "ScannerAgentCert.pfx"), "<certificate-password>").Thumbprint;
 
         static ScannerAgentTests()
         {
@@ -145,7 +146,7 @@ namespace ScannerAgent.Tests
         {
             var store = new X509Store(storeName, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadOnly);
-            X509Certificate2[] found = store.Certificates.Find(X509FindType.FindBySubjectName, "ReceivablesEdge", false).Cast<X509Certificate2>().ToArray();
+            X509Certificate2[] found = store.Certificates.Find(X509FindType.FindByThumbprint, AgentThumbprint, false).Cast<X509Certificate2>().ToArray();
             store.Close();
             return found;
         }
@@ -180,11 +181,11 @@ namespace ScannerAgent.Tests
                 }
                 Assert.Single(agents);
 
-                X509Certificate2 installed = Assert.Single(AgentCertificates(StoreName.My));
+                Assert.Single(AgentCertificates(StoreName.My));
                 Assert.Single(AgentCertificates(StoreName.Root));
                 string[] lines = File.ReadAllLines(log);
                 Assert.Contains("/c netsh http add urlacl https://+:9091/ user=INTERACTIVE", lines);
-                Assert.Contains(lines, line => line.StartsWith("/c netsh http add sslcert ipport=0.0.0.0:9091 certhash=" + installed.Thumbprint + " "));
+                Assert.Contains(lines, line => line.StartsWith("/c netsh http add sslcert ipport=0.0.0.0:9091 certhash=" + AgentThumbprint + " "));
                 Assert.Contains(lines, line => line.EndsWith(@"\firefox_add_cert\add-certs.cmd"));
             }
             finally
