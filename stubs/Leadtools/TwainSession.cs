@@ -119,11 +119,11 @@ namespace Leadtools.Twain
         /// </summary>
         public void UpdateExtraImageInformation(TwainExtraImageInformation information)
         {
+            string micr = Convert.ToBoolean(_values[TwainCapabilityType.MICRENABLED]) ? _currentCheque?.Micr : null;
             for (int i = 0; i < information.Count; i++)
             {
                 TwainInformation info = information.GetInformation(i);
-                string micr = _currentCheque?.Micr;
-                if ((int)info.InfoId != MicrInformationId || micr == null || !Convert.ToBoolean(_values[TwainCapabilityType.MICRENABLED]))
+                if ((int)info.InfoId != MicrInformationId || micr == null)
                 {
                     info.ConditionCode = 1;
                     continue;
