@@ -416,9 +416,12 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             {
                 // Executes the OCR, MICR and Scanner commands that are specified in the SCNMICRSetFunction function.
                 // open scanner, open MICR, start reading checks
-                isScanningErrored = CheckResponse(m_objmfDevice.SCNMICRFunctionContinuously(FunctionType.Exec), "SCNMICRFunctionContinuously(MF_EXEC)");
-                // Close is not called on this early return, so the device stays open and the
-                // callback stays registered.
+                ErrorCode execResult = m_objmfDevice.SCNMICRFunctionContinuously(FunctionType.Exec);
+                // A rejected Exec closes the device before the error box, which throws, so the
+                // device is not left open with the callback registered.
+                if (CheckResponse(execResult))
+                    Close();
+                isScanningErrored = CheckResponse(execResult, "SCNMICRFunctionContinuously(MF_EXEC)");
                 if (isScanningErrored)
                 {
                     // ScanErrored is returned only when the driver rejects Exec.
@@ -515,7 +518,8 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 // Error Description - Based on the SubStatus
                 m_errErrorOccured = subStatus;
             }
-            else if (mainStatus == MainStatus.ImageError)
+            // Each cheque is reported as Success, or as ImageError when a face could not be read.
+            else if (mainStatus == MainStatus.Success || mainStatus == MainStatus.ImageError)
             {
                 // Get MICR string
                 string strMicr = "";

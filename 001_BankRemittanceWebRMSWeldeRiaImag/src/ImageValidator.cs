@@ -40,7 +40,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan {
         }
 
         public static CheckImageError ValidateCheck(RasterImage image) {
-            if (image.BitsPerPixel == 0) {
+            if (image.BitsPerPixel == 0 || image.XResolution == 0 || image.YResolution == 0) {
                 return CheckImageError.NoDpi;
             }
 

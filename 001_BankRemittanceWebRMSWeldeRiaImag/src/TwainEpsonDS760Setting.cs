@@ -62,12 +62,10 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 Utils.DisplayErrorMsgBox("Setting Border detection failed: " + ex.Message);
             }
 
-            // Requests duplex even when isDuplex is false, which can override the session setting
-            // above.
             try
             {
                 // Duplex Scanning is supported via TWAIN by specifying the TWAIN_CAPABILITY = CAP_DUPLEXENABLED = 4115 with Value as TRUE (type Boolean Scalar)
-                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
+                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, isDuplex);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)

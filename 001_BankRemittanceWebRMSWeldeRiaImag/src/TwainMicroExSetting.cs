@@ -30,7 +30,8 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
         }
 
         /// <summary>
-        /// isDuplex is ignored: session duplex is always turned off here.
+        /// Session duplex is always turned off here; duplex then follows isDuplex through the
+        /// capability.
         /// </summary>
         public override void ApplySettings(int maxCount, bool isDuplex, int scannerResolution)
         {
@@ -55,12 +56,12 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             _twainSession.Resolution = resolution;
 
 
-            // Duplex is also requested as a capability after being turned off on the session; the
-            // result depends on what the driver keeps.
+            // Duplex is requested as a capability, as isDuplex says, after being turned off on the
+            // session.
             try
             {
                 // Duplex Scanning is supported via TWAIN by specifying the TWAIN_CAPABILITY = CAP_DUPLEXENABLED = 4115 with Value as TRUE (type Boolean Scalar)
-                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
+                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, isDuplex);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)
@@ -144,8 +145,8 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             }
 
 
-            // maxCount of 0 or less means no limit, expressed as int.MaxValue.
-            int transferCount = int.MaxValue;
+            // maxCount of 0 or less means no limit, expressed as -1, TWAIN's count for all pages.
+            int transferCount = -1;
             if (maxCount > 0)
             {
                 transferCount = maxCount;
@@ -156,12 +157,12 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 }
             }
 
-            // Sent as UINT16, so int.MaxValue or counts above 65535 may fail and are then reported
-            // by the catch below.
+            // Sent as INT16, the capability's own type, so counts above 32767 may fail and are then
+            // reported by the catch below.
             try
             {
-                // Setting TWAIN_CAPABILITY = CAP_XFERCOUNT = 1 with Value as the transfer count (type UINT16 Scalar)
-                objCapability = TwainHelper.SetCustomCapability(TwainCapabilityType.CAP_XFERCOUNT, TwainContainerType.TWON_ONEVALUE, TwainItemType.UINT16, transferCount);
+                // Setting TWAIN_CAPABILITY = CAP_XFERCOUNT = 1 with Value as the transfer count (type INT16 Scalar)
+                objCapability = TwainHelper.SetCustomCapability(TwainCapabilityType.CAP_XFERCOUNT, TwainContainerType.TWON_ONEVALUE, TwainItemType.INT16, transferCount);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)

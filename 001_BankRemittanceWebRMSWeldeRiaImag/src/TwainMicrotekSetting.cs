@@ -57,12 +57,10 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 
             try
             {
-                // Duplex is always requested as true at the capability level, whatever isDuplex
-                // says.
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.DUPLEXENABLED,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.BOOL,
-                                                      true);
+                                                      isDuplex);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)

@@ -41,12 +41,10 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 
             try
             {
-                // Duplex is always requested as true at the capability level, even when isDuplex
-                // is false.
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.DUPLEXENABLED,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.BOOL,
-                                                      true);
+                                                      isDuplex);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)
@@ -142,9 +140,9 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             catch (Exception ex)
             { Utils.DisplayErrorMsgBox("Setting image compression format failed: " + ex.Message); }
                
-            // When maxCount is zero or less the count stays Int32.MaxValue, meaning there is no
-            // fixed limit on transfers.
-            int countExpected = Int32.MaxValue;
+            // When maxCount is zero or less the count stays -1, TWAIN's count for all pages, meaning
+            // there is no fixed limit on transfers.
+            int countExpected = -1;
             if (maxCount > 0)
             {
                 countExpected = maxCount;
@@ -156,11 +154,11 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 
             try
             {
-                // The count is declared as UINT16, while countExpected can be larger, for example
-                // Int32.MaxValue or 40000 for 20000 duplex documents.
+                // The count is declared as INT16, the capability's own type, while countExpected can
+                // be larger, for example 40000 for 20000 duplex documents.
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.XFERCOUNT,
                                                       TwainContainerType.Onevalue,
-                                                      TwainItemType.UINT16,
+                                                      TwainItemType.INT16,
                                                       countExpected);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
@@ -249,9 +247,10 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
 
                         retVal = Marshal.PtrToStringAnsi(Ptr);
                         GlobalUnlock(hPtr);
+                        GlobalFree(hPtr);
 
-                        // Clearing the pointers stops finally from unlocking again or freeing the
-                        // handle; on the success path the handle is not freed.
+                        // Clearing the pointers stops finally from unlocking or freeing the handle
+                        // again.
                         hPtr = IntPtr.Zero;
                         Ptr = IntPtr.Zero;
 
@@ -274,8 +273,8 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             }
             finally
             {
-                // This cleanup runs only when the read failed between the lock and the reset, and
-                // it frees the driver's handle.
+                // This cleanup runs only when the read failed between the lock and the reset; the
+                // driver's handle is then freed here.
                 if (Ptr != IntPtr.Zero) { GlobalUnlock(hPtr); Ptr = IntPtr.Zero; }
                 if (hPtr != IntPtr.Zero) { GlobalFree(hPtr); hPtr = IntPtr.Zero; }
 

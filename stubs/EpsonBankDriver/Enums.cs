@@ -38,7 +38,7 @@ namespace com.epson.bank.driver
         ProcessGetValue, ProcessSetValue
     }
 
-    public enum MainStatus { ImageError, ErrorOccurred, OpCancelled }
+    public enum MainStatus { Success, ImageError, ErrorOccurred, OpCancelled }
     public enum MfErrorSelect { NoDetect, Detect }
     public enum MfEject { Passbook, Documents, Transfer }
     public enum MfStamp { NoStamp, Stamp }

@@ -113,8 +113,8 @@ namespace com.epson.bank.driver
         }
 
         /// <summary>
-        /// Exec feeds the cheques on another thread, reporting each as ImageError (its MICR and
-        /// images are ready) and then OpCancelled after the last one.
+        /// Exec feeds the cheques on another thread, reporting each as Success (its MICR and images
+        /// are ready), or ImageError when it has no rear image, and then OpCancelled after the last one.
         /// </summary>
         public ErrorCode SCNMICRFunctionContinuously(FunctionType type)
         {
@@ -127,7 +127,7 @@ namespace com.epson.bank.driver
                 for (int i = 0; i < cheques.Count && !_cancelled; i++)
                 {
                     lock (_transactions) _transactions[i + 1] = cheques[i];
-                    SCNMICRStatusCallback?.Invoke(i + 1, MainStatus.ImageError, ErrorCode.Success, "");
+                    SCNMICRStatusCallback?.Invoke(i + 1, cheques[i].RearPath == null ? MainStatus.ImageError : MainStatus.Success, ErrorCode.Success, "");
                 }
                 SCNMICRStatusCallback?.Invoke(0, MainStatus.OpCancelled, ErrorCode.Success, "");
             }) { IsBackground = true }.Start();

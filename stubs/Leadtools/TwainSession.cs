@@ -31,7 +31,6 @@ namespace Leadtools.Twain
             { TwainCapabilityType.MICRENABLED, false },
             { TwainCapabilityType.XFERCOUNT, -1 }
         };
-        private readonly List<IntPtr> _handles = new List<IntPtr>();
         private FeederCheque _currentCheque;
 
         public event EventHandler<TwainAcquirePageEventArgs> AcquirePage;
@@ -132,18 +131,15 @@ namespace Leadtools.Twain
                 IntPtr handle = GlobalAlloc(GMEM_MOVEABLE, (UIntPtr)text.Length);
                 Marshal.Copy(text, 0, GlobalLock(handle), text.Length);
                 GlobalUnlock(handle);
-                _handles.Add(handle);
                 info.ItemType = TwainItemType.HANDLE;
                 info.Item = (uint)handle.ToInt64();
                 info.ConditionCode = 0;
             }
         }
 
-        /// <summary>Ends the session and frees the global memory that it handed out.</summary>
+        /// <summary>Ends the session; the global memory of each answer is the caller's to free.</summary>
         public void Shutdown()
         {
-            _handles.ForEach(handle => GlobalFree(handle));
-            _handles.Clear();
         }
 
         [DllImport("kernel32.dll")]
@@ -152,7 +148,5 @@ namespace Leadtools.Twain
         private static extern IntPtr GlobalLock(IntPtr handle);
         [DllImport("kernel32.dll")]
         private static extern bool GlobalUnlock(IntPtr handle);
-        [DllImport("kernel32.dll")]
-        private static extern IntPtr GlobalFree(IntPtr handle);
     }
 }

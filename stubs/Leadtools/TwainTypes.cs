@@ -41,6 +41,7 @@ namespace Leadtools.Twain
 
     public enum TwainItemType
     {
+        INT16 = 1,
         INT32 = 2,
         UINT16 = 4,
         UINT32 = 5,

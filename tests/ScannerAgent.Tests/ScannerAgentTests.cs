@@ -20,7 +20,7 @@ namespace ScannerAgent.Tests
         private const string AgentUrl = "https://localhost:9091/";
         private static readonly string AgentFolder = AppDomain.CurrentDomain.BaseDirectory;
         private static readonly string AgentPath = Path.Combine(AgentFolder, "ScannerAgentWcf.exe");
-        private static readonly string AgentThumbprint = new X509Certificate2(Path.Combine(AgentFolder, "ScannerAgentCert.pfx"), "<certificate-password>").Thumbprint;
+        private static readonly string ShippedThumbprint = new X509Certificate2(Path.Combine(AgentFolder, "ScannerAgentCert.pfx"), "<certificate-password>").Thumbprint;
 
         static ScannerAgentTests()
         {
@@ -142,11 +142,11 @@ namespace ScannerAgent.Tests
             }
         }
 
-        private static X509Certificate2[] AgentCertificates(StoreName storeName)
+        private static X509Certificate2[] AgentCertificates(StoreName storeName, string thumbprint)
         {
             var store = new X509Store(storeName, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadOnly);
-            X509Certificate2[] found = store.Certificates.Find(X509FindType.FindByThumbprint, AgentThumbprint, false).Cast<X509Certificate2>().ToArray();
+            X509Certificate2[] found = store.Certificates.Find(X509FindType.FindByThumbprint, thumbprint, false).Cast<X509Certificate2>().ToArray();
             store.Close();
             return found;
         }
@@ -171,6 +171,7 @@ namespace ScannerAgent.Tests
         {
             string log = Path.GetTempFileName();
             int[] agents = new int[0];
+            string thumbprint = null;
             try
             {
                 InstallUtil("ScannerAgentWcf.exe", log);
@@ -181,11 +182,16 @@ namespace ScannerAgent.Tests
                 }
                 Assert.Single(agents);
 
-                Assert.Single(AgentCertificates(StoreName.My));
-                Assert.Single(AgentCertificates(StoreName.Root));
                 string[] lines = File.ReadAllLines(log);
                 Assert.Contains("/c netsh http add urlacl https://+:9091/ user=INTERACTIVE", lines);
-                Assert.Contains(lines, line => line.StartsWith("/c netsh http add sslcert ipport=0.0.0.0:9091 certhash=" + AgentThumbprint + " "));
+                string sslcert = Assert.Single(lines, line => line.StartsWith("/c netsh http add sslcert ipport=0.0.0.0:9091 certhash="));
+                thumbprint = sslcert.Split(' ').Single(part => part.StartsWith("certhash=")).Substring("certhash=".Length);
+                // The machine's own certificate, not the shipped one, is bound, trusted and handed to Firefox.
+                Assert.NotEqual(ShippedThumbprint, thumbprint);
+                Assert.Single(AgentCertificates(StoreName.My, thumbprint));
+                Assert.Single(AgentCertificates(StoreName.Root, thumbprint));
+                Assert.Empty(AgentCertificates(StoreName.Root, ShippedThumbprint));
+                Assert.Equal(thumbprint, new X509Certificate2(Path.Combine(AgentFolder, "firefox_add_cert", "ScannerAgentCert.cer")).Thumbprint);
                 Assert.Contains(lines, line => line.EndsWith(@"\firefox_add_cert\add-certs.cmd"));
             }
             finally
@@ -194,9 +200,9 @@ namespace ScannerAgent.Tests
                 InstallUtil("/u ScannerAgentWcf.exe", log);
             }
 
-            Assert.Empty(AgentCertificates(StoreName.My));
-            Assert.Empty(AgentCertificates(StoreName.Root));
-            Assert.Equal("/c netsh http delete sslcert ipport=0.0.0.0:9091", File.ReadAllLines(log).Last());
+            Assert.Empty(AgentCertificates(StoreName.My, thumbprint));
+            Assert.Empty(AgentCertificates(StoreName.Root, thumbprint));
+            Assert.Contains("/c netsh http delete sslcert ipport=0.0.0.0:9091", File.ReadAllLines(log));
             File.Delete(log);
         }
     }

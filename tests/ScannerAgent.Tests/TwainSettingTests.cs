@@ -39,10 +39,12 @@ namespace ScannerAgent.Tests
                 {
                     TwainSession session = StartSession();
                     check.Key.Session = session;
-                    // Every model asks the device for duplex, whatever isDuplex says.
+                    // Every model asks the device for duplex as isDuplex says.
+                    check.Key.ApplySettings(0, true, 300);
+                    Assert.True(session.EnableDuplexScanning, check.Key.GetType().Name);
                     check.Key.ApplySettings(0, false, 300);
                     Assert.Equal(new SizeF(300, 300), session.Resolution);
-                    Assert.True(session.EnableDuplexScanning, check.Key.GetType().Name);
+                    Assert.False(session.EnableDuplexScanning, check.Key.GetType().Name);
                     check.Value(session);
                 }
 
@@ -62,11 +64,13 @@ namespace ScannerAgent.Tests
                 new TwainUnisysSetting(session).ApplySettings(5, true, 200);
                 Assert.Equal(10, Value(session, TwainCapabilityType.XFERCOUNT));
                 new TwainUnisysSetting(session).ApplySettings(0, true, 200);
-                Assert.Equal(int.MaxValue, Value(session, TwainCapabilityType.XFERCOUNT));
+                Assert.Equal(-1, Value(session, TwainCapabilityType.XFERCOUNT));
 
                 session = StartSession();
                 new TwainMicroExSetting(session).ApplySettings(4, false, 200);
-                Assert.Equal(8, Value(session, TwainCapabilityType.CAP_XFERCOUNT));
+                Assert.Equal(4, Value(session, TwainCapabilityType.CAP_XFERCOUNT));
+                new TwainMicroExSetting(session).ApplySettings(0, true, 200);
+                Assert.Equal(-1, Value(session, TwainCapabilityType.CAP_XFERCOUNT));
             }
         }
 
@@ -126,11 +130,11 @@ namespace ScannerAgent.Tests
                 session.Acquire();
                 session.Shutdown();
 
-                // Duplex is on, so each cheque gives a front and a rear page.
-                Assert.Equal(6, read.Count);
+                // Duplex is off, so each cheque gives one page.
+                Assert.Equal(3, read.Count);
                 Assert.Equal(Tuple.Create("<12345< 678>", 100), read[0]);
-                Assert.Equal(Tuple.Create("<12!45<", 0), read[2]);
-                Assert.Equal(Tuple.Create("", 0), read[4]);
+                Assert.Equal(Tuple.Create("<12!45<", 0), read[1]);
+                Assert.Equal(Tuple.Create("", 0), read[2]);
             }
         }
     }
