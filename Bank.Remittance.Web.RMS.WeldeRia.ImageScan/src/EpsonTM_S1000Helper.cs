@@ -548,8 +548,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 if (ErrorCode.Success.Equals(m_errResultCode))
                 {
                     // get image data
-                    ColorDepth errDepth = ColorDepth.Gray;
-                    m_errResultCode = m_objmfDevice.SCNSetImageQuality(errDepth, 0, Color.Color, ExOption.BlackBold);
+                    m_errResultCode = m_objmfDevice.SCNSetImageQuality(ColorDepth.Gray, 0, Color.Color, ExOption.BlackBold);
                     m_objmfDevice.SCNSetImageFormat(Format.TIFF_MH_MMR);
                     m_errResultCode = m_objmfDevice.GetScanImage(iTransactionNumber, m_objmfScanFront);
                 }
@@ -558,8 +557,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 m_errResultCode = m_objmfDevice.SCNSelectScanFace(ScanSide.Back);
                 if (ErrorCode.Success.Equals(m_errResultCode))
                 {
-                    ColorDepth errDepth = ColorDepth.Gray;
-                    m_errResultCode = m_objmfDevice.SCNSetImageQuality(errDepth, 0, Color.Color, ExOption.BlackBold);
+                    m_errResultCode = m_objmfDevice.SCNSetImageQuality(ColorDepth.Gray, 0, Color.Color, ExOption.BlackBold);
                     m_objmfDevice.SCNSetImageFormat(Format.TIFF_MH_MMR);
                     m_errResultCode = m_objmfDevice.GetScanImage(iTransactionNumber, m_objmfScanBack);
                 }

@@ -69,7 +69,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPPIXELTYPE,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT16,
-                                                      (TwainCapabilityValue)TwainCapabilityValue.TWPT_BW);
+                                                      TwainCapabilityValue.TWPT_BW);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)
@@ -80,7 +80,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPPIXELFLAVOR,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT16,
-                                                      (TwainCapabilityValue)TwainCapabilityValue.ICAPPIXELFLAVOR_CHOCOLATE);
+                                                      TwainCapabilityValue.ICAPPIXELFLAVOR_CHOCOLATE);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)
@@ -114,7 +114,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPBRIGHTNESS,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT32,
-                                                      (int)0);
+                                                      0);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)

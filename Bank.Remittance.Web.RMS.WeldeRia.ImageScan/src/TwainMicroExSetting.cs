@@ -61,7 +61,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             try
             {
                 // Duplex Scanning is supported via TWAIN by specifying the TWAIN_CAPABILITY = CAP_DUPLEXENABLED = 4115 with Value as TRUE (type Boolean Scalar)
-                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, isDuplex);
+                objCapability = TwainHelper.SetCustomCapability(TwainCapabilityType.CAP_DUPLEXENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, isDuplex);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)
@@ -103,7 +103,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             try
             {
                 // Adds support for deskewing images via TWAIN by specifying the TWAIN_CAPABILITY = ICAP_AUTOMATICDESKEW = 4433 with Value as TRUE (type Boolean Scalar)
-                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.ICAP_AUTOMATICDESKEW, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
+                objCapability = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAP_AUTOMATICDESKEW, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)
@@ -114,7 +114,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
             try
             {
                 // Setting TWAIN_CAPABILITY = ICAP_AUTOMATICDETECTIONBORDERENABLED = 4432 with Value as TRUE (type Boolean Scalar) to enable Border Detection
-                objCapability = TwainHelper.SetCustomCapability((TwainCapabilityType)TwainCapabilityType.ICAP_AUTOMATICDETECTIONBORDERENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
+                objCapability = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAP_AUTOMATICDETECTIONBORDERENABLED, TwainContainerType.TWON_ONEVALUE, TwainItemType.BOOL, true);
                 _twainSession.SetCapability(objCapability, TwainSetCapabilityMode.Default);
             }
             catch (System.Exception ex)

@@ -82,7 +82,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPPIXELTYPE,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT16,
-                                                      (TwainCapabilityValue)TwainCapabilityValue.TWPT_BW);
+                                                      TwainCapabilityValue.TWPT_BW);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)
@@ -93,7 +93,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPPIXELFLAVOR,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT16,
-                                                      (TwainCapabilityValue)TwainCapabilityValue.ICAPPIXELFLAVOR_CHOCOLATE);
+                                                      TwainCapabilityValue.ICAPPIXELFLAVOR_CHOCOLATE);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)
@@ -126,7 +126,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPBRIGHTNESS,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT32,
-                                                      (int)0);
+                                                      0);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)

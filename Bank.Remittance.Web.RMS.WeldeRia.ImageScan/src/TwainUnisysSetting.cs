@@ -101,7 +101,7 @@ namespace Bank.Remittance.Web.RMS.WeldeRia.ImageScan
                 cap = TwainHelper.SetCustomCapability(TwainCapabilityType.ICAPPIXELTYPE,
                                                       TwainContainerType.Onevalue,
                                                       TwainItemType.UINT16,
-                                                      (TwainCapabilityValue)TwainCapabilityValue.TWPT_BW);
+                                                      TwainCapabilityValue.TWPT_BW);
                 _twainSession.SetCapability(cap, TwainSetCapabilityMode.Default);
             }
             catch (Exception ex)

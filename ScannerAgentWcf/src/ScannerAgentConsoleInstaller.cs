@@ -47,7 +47,7 @@ namespace ScannerAgentWcf
             RunDosCommand("/c netsh http add sslcert ipport=0.0.0.0:9091 " + "certhash=" + certificate.Thumbprint + " " + "appid={00000000-0000-0000-0000-000000000000}");
             Thread.Sleep(5000);
             File.WriteAllBytes(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "firefox_add_cert", "ScannerAgentCert.cer"), certificate.RawData);
-            string arg = @"/c " + "\"" + @"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + "firefox_add_cert\\add-certs.cmd" + "\"";
+            string arg = @"/c " + "\"" + Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\" + "firefox_add_cert\\add-certs.cmd" + "\"";
             RunDosCommand(arg);
             Thread.Sleep(1000);
             Directory.SetCurrentDirectory(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
